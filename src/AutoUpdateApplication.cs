@@ -114,6 +114,7 @@ namespace AutoUpdate
                 // Without explicit shutdown mode, closing a message box or window would end the
                 // background updater.
                 ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
                 LogAssemblyInfo();
                 HWAccelerationUtils.DetectAutoDisableAcceleration();

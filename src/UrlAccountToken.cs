@@ -7,9 +7,8 @@ namespace AutoUpdate
     {
         internal static async Task<string> AddAccountToken(string url)
         {
-            // Only "/?" counts as an existing query string, so a URL like "a?b=1" still gets "/?"
-            // appended.
-            bool isUrlWithParams = url.Contains("/?");
+            // Any "?" means the URL already has a query string, so the token is appended with "&".
+            bool isUrlWithParams = url.Contains("?");
 
             string accountTokenParam = await MSConnect.Instance.GetExchangeCodeParameters();
 

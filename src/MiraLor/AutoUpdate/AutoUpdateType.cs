@@ -1,0 +1,9 @@
+namespace MiraLor.AutoUpdate
+{
+    public enum AutoUpdateType
+    {
+        Automatically,
+        Manually,
+        Disabled
+    }
+}

@@ -1,0 +1,4 @@
+namespace MiraLor.AutoUpdate
+{
+    public delegate void UpdateTypeChangedDelegate();
+}

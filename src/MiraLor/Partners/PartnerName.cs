@@ -1,0 +1,7 @@
+namespace MiraLor.Partners
+{
+    public enum PartnerName
+    {
+        BRIVERIA
+    }
+}

@@ -1,0 +1,7 @@
+namespace OfficeSuite.Settings
+{
+    public interface IUILanguageDetails
+    {
+        string LangCode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace OfficeSuite.Settings
+{
+    public interface IUpdateChannelStore
+    {
+        string UpdateChannel { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace OfficeSuite.Settings
+{
+    public class UpdateChannelStore : IUpdateChannelStore
+    {
+        public string UpdateChannel
+        {
+            get { return AutoUpdateSettings.UpdateChannel; }
+        }
+    }
+}

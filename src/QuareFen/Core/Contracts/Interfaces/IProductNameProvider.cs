@@ -1,0 +1,7 @@
+namespace QuareFen.Core.Contracts.Interfaces
+{
+    public interface IProductNameProvider
+    {
+        string ProductName { get; }
+    }
+}
