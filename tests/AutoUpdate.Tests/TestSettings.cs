@@ -33,12 +33,14 @@ namespace AutoUpdate.Tests
         public string FileIn(string name) => Path.Combine(Folder, name);
 
         /// <summary>
-        /// Waits up to five seconds for what another thread or file watcher delivers.
+        /// Waits up to five seconds for what another thread or file watcher delivers, running what
+        /// was posted to this thread meanwhile (the Windows Forms context that a NotifyIcon installs).
         /// </summary>
         public static bool WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
             {
+                System.Windows.Forms.Application.DoEvents();
                 Thread.Sleep(50);
             }
             return condition();
