@@ -16,7 +16,9 @@ namespace OfficeSuite.Settings
         private static readonly object sync = new object();
         private static IDisposable subscription;
         private static EventHandler updateChannelChanged;
+        private static SynchronizationContext updateChannelContext;
         private static Action applicationClosed;
+        private static SynchronizationContext applicationClosedContext;
 
         private static ISharedSettingsRepository Repository
         {
@@ -105,7 +107,7 @@ namespace OfficeSuite.Settings
         /// </summary>
         public static event EventHandler UpdateChannelChanged
         {
-            add { lock (sync) { updateChannelChanged += value; Subscribe(); } }
+            add { lock (sync) { if (updateChannelChanged == null) updateChannelContext = SynchronizationContext.Current; updateChannelChanged += value; Subscribe(); } }
             remove { lock (sync) { updateChannelChanged -= value; UnsubscribeWhenUnused(); } }
         }
 
@@ -114,19 +116,19 @@ namespace OfficeSuite.Settings
         /// </summary>
         public static event Action ApplicationClosed
         {
-            add { lock (sync) { applicationClosed += value; Subscribe(); } }
+            add { lock (sync) { if (applicationClosed == null) applicationClosedContext = SynchronizationContext.Current; applicationClosed += value; Subscribe(); } }
             remove { lock (sync) { applicationClosed -= value; UnsubscribeWhenUnused(); } }
         }
 
         /// <summary>
-        /// The first handler subscribes; notifications are posted to the context current at that
-        /// moment.
+        /// The first handler subscribes; each event is posted to the context current when its first
+        /// handler was added, so one event's handlers never run on the thread of the other's.
         /// </summary>
         private static void Subscribe()
         {
             if (subscription == null)
             {
-                subscription = Repository.SubscribeForNotifications<IAutoUpdateSettings>(OnSettingsChanged, SynchronizationContext.Current);
+                subscription = Repository.SubscribeForNotifications<IAutoUpdateSettings>(OnSettingsChanged, null);
             }
         }
 
@@ -143,11 +145,23 @@ namespace OfficeSuite.Settings
         {
             if (propertiesChanged.Contains(nameof(IAutoUpdateSettings.UpdateChannel)))
             {
-                updateChannelChanged?.Invoke(null, EventArgs.Empty);
+                Post(updateChannelContext, () => updateChannelChanged?.Invoke(null, EventArgs.Empty));
             }
             if (propertiesChanged.Contains(nameof(IAutoUpdateSettings.LastApplicationClosedUtc)))
             {
-                applicationClosed?.Invoke();
+                Post(applicationClosedContext, () => applicationClosed?.Invoke());
+            }
+        }
+
+        private static void Post(SynchronizationContext context, Action raise)
+        {
+            if (context == null)
+            {
+                raise();
+            }
+            else
+            {
+                context.Post(_ => raise(), null);
             }
         }
     }
