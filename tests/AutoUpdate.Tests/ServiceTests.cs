@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace AutoUpdate.Tests
@@ -114,7 +113,11 @@ namespace AutoUpdate.Tests
             using (var first = new ServiceApplication(name))
             {
                 Assert.False(first.IsAlreadyRunning());
-                Assert.True(Task.Run(() => new ServiceApplication(name).IsAlreadyRunning()).Result);
+                bool secondRefused = false;
+                var second = new Thread(() => secondRefused = new ServiceApplication(name).IsAlreadyRunning());
+                second.Start();
+                second.Join();
+                Assert.True(secondRefused);
 
                 first.ListenForQuitCommand(name, () => Interlocked.Increment(ref quits));
                 foreach (string text in new[] { "Hello", ServiceApplication.QuitCommand })
@@ -152,6 +155,7 @@ namespace AutoUpdate.Tests
         {
             Assert.Equal(new Version(2, 1, 5, 0), VersionHelper.AddZeroRevisionIfNotSpecified(new Version(2, 1, 5)));
             Assert.Equal(new Version(2, 1, 5, 7), VersionHelper.AddZeroRevisionIfNotSpecified(new Version(2, 1, 5, 7)));
+            Assert.Equal(new Version(2, 1, 0, 0), VersionHelper.AddZeroRevisionIfNotSpecified(new Version(2, 1)));
         }
     }
 }

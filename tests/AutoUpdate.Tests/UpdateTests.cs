@@ -20,7 +20,7 @@ namespace AutoUpdate.Tests
             string feed = settings.FileIn("appcast.xml");
             File.WriteAllText(feed,
                 "<rss xmlns:sparkle=\"http://www.andymatuschak.org/xml-namespaces/sparkle\"><channel>" +
-                "<item><title>Old</title><enclosure url=\"setup-old.exe\" sparkle:version=\"0.9.0.0\" /></item>" +
+                "<item><title>Old</title><enclosure url=\"setup-old.exe\" sparkle:version=\"0.9\" /></item>" +
                 $"<item><title>New</title><enclosure url=\"setup.exe\" sparkle:version=\"{version}\" sparkle:silent=\"true\" /></item>" +
                 "</channel></rss>");
             return new Uri(feed).AbsoluteUri;
