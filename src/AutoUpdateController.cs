@@ -258,12 +258,19 @@ namespace AutoUpdate
             // NotifyIcon.Text is limited to 63 characters by Windows Forms and throws when longer,
             // so the tooltip string must stay short.
             _notifyIcon.Text = string.Format(LocalizersRegistry.Localize(updateAvailableToolTipStringKey));
-            System.IO.Stream iconStream = Application.GetResourceStream(new Uri(iconPath, UriKind.Relative)).Stream;
-            _notifyIcon.Icon = new System.Drawing.Icon(iconStream);
-            // Handlers are added each time the balloon is shown, so showing it repeatedly adds the
-            // install handler again.
+            System.Drawing.Icon previousIcon = _notifyIcon.Icon;
+            using (System.IO.Stream iconStream = Application.GetResourceStream(new Uri(iconPath, UriKind.Relative)).Stream)
+            {
+                _notifyIcon.Icon = new System.Drawing.Icon(iconStream);
+            }
+            previousIcon?.Dispose();
+            // Removed before adding so each handler is subscribed once, however often the balloon
+            // is shown.
+            _notifyIcon.BalloonTipClicked -= NotifyIcon_Click;
             _notifyIcon.BalloonTipClicked += NotifyIcon_Click;
+            _notifyIcon.Click -= NotifyIcon_Click;
             _notifyIcon.Click += NotifyIcon_Click;
+            _notifyIcon.DoubleClick -= NotifyIcon_Click;
             _notifyIcon.DoubleClick += NotifyIcon_Click;
             _notifyIcon.Visible = true;
             // The timeout is in milliseconds, 20 seconds here, and Windows may apply its own
@@ -591,6 +598,9 @@ namespace AutoUpdate
                 if (CanInstallUpdate())
                 {
                     _startInstallerOnAllWindowsClosed = false;
+                    // No longer waiting for apps to close: a close during the delay must not
+                    // schedule a second install.
+                    AutoUpdateSettings.ApplicationClosed -= AutoUpdateSettings_ApplicationClosed;
                     await InstallUpdateAfterRandomTime();
                 }
                 else

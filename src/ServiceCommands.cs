@@ -1,5 +1,6 @@
 using MiraLor.ResourceManagement;
 using System;
+using System.Reflection;
 using System.Windows.Input;
 
 namespace AutoUpdate
@@ -34,9 +35,10 @@ namespace AutoUpdate
         {
             try
             {
-                // Enum.Parse throws ArgumentException for a non-enum type or an unknown name, and
-                // this is turned into a null result.
-                return commands[(int)Enum.Parse(typeof(ServiceCommandIds), str)];
+                // The ids are constants of ServiceCommandIds and its base class; an unknown name
+                // gives a null result.
+                FieldInfo id = typeof(ServiceCommandIds).GetField(str, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+                return id != null ? commands[(int)id.GetValue(null)] : null;
             }
             catch (ArgumentException) { }
             return null;

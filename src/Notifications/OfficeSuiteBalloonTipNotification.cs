@@ -16,6 +16,11 @@ namespace AutoUpdate.Notifications
         /// </summary>
         const int DisplayTimeoutMs = 20000;
 
+        /// <summary>
+        /// NotifyIcon.Text throws for a tooltip longer than 63 characters.
+        /// </summary>
+        const int MaxTooltipLength = 63;
+
 		readonly NotifyIcon _notifyIcon;
 
         private NotificationDetails _notificationDetails;
@@ -24,8 +29,7 @@ namespace AutoUpdate.Notifications
 
         public OfficeSuiteBalloonTipNotification(NotificationDetails notificationDetails, string iconPath)
         {
-            // A NotifyIcon is created per notification and never disposed in this class; Hide only
-            // makes it invisible.
+            // A NotifyIcon is created per notification; Hide disposes it and its icon.
             _notifyIcon = new NotifyIcon();
 
             _notificationDetails = notificationDetails ?? throw new ArgumentNullException(nameof(notificationDetails));
@@ -36,11 +40,14 @@ namespace AutoUpdate.Notifications
 		{
             _notifyIcon.BalloonTipTitle = _notificationDetails.Title;
             _notifyIcon.BalloonTipText = _notificationDetails.Content;
-            _notifyIcon.Text = _notificationDetails.Content;
+            _notifyIcon.Text = _notificationDetails.Content?.Length > MaxTooltipLength ? _notificationDetails.Content.Substring(0, MaxTooltipLength) : _notificationDetails.Content;
 
             // Get the resource stream to get the image.
             var sri = System.Windows.Application.GetResourceStream(new Uri(this.iconPath, UriKind.Relative));
-            _notifyIcon.Icon = new Icon(sri.Stream);
+            using (sri.Stream)
+            {
+                _notifyIcon.Icon = new Icon(sri.Stream);
+            }
             
             // Subscribe to the event to open the providen url.
             // - Balloon Tip Clicked event.
@@ -67,6 +74,8 @@ namespace AutoUpdate.Notifications
         internal override void Hide()
         {
             _notifyIcon.Visible = false;
+            _notifyIcon.Icon?.Dispose();
+            _notifyIcon.Dispose();
         }
 	}
 }

@@ -95,9 +95,9 @@ namespace AutoUpdate.Promotions
                 // Convert the promotion date to local time in order to determine the interval offset
                 var elementActiveFromLocal = nextPromotion.ActiveFromUtc.ToLocalTime();
 
-                // A start time equal to now gives a zero interval, which StartTimer rejects with
-                // an exception.
-                if (elementActiveFromLocal >= nowLocal)
+                // Only a start time still ahead gets a timer: a zero interval is rejected by
+                // StartTimer.
+                if (elementActiveFromLocal > nowLocal)
                 {
                     double presentTimeIntervalMs = (elementActiveFromLocal - nowLocal).TotalMilliseconds;
                     StartTimer(presentTimeIntervalMs);
