@@ -271,7 +271,7 @@ namespace AutoUpdate
 
             try
             {
-                Process[] processes = Process.GetProcessesByName(serviceName).ToArray();
+                Process[] processes = Process.GetProcessesByName(serviceName);
                 if (processes.Count() > 0)
                 {
                     Log.WriteRelease(TAG, String.Format("Found {0} proccess", serviceName));
@@ -320,7 +320,7 @@ namespace AutoUpdate
         /// </summary>
         private void WaitForProcessToExit(string processName)
         {
-            var processCollection = Process.GetProcessesByName(processName).ToArray();
+            var processCollection = Process.GetProcessesByName(processName);
 
             foreach (var process in processCollection)
             {
@@ -351,7 +351,7 @@ namespace AutoUpdate
         /// </summary>
         private void NotificationActivator_ToastActivated(object sender, NotificationActivatedArgs e)
         {
-            if (e.InvokedArgs.StartsWith("ToastArgs:"))
+            if (e.InvokedArgs.StartsWith(OfficeSuiteToastNotification.ToastArgumentsPrefix))
             {
                 OfficeSuiteToastNotification.ToastActivated(e.InvokedArgs);
             }

@@ -29,7 +29,7 @@ namespace AutoUpdate
         /// <summary>
         /// Array length is Last minus FirstManual, which is 1 here.
         /// </summary>
-        static RoutedCommand[] commands = new RoutedCommand[(int)ServiceCommandIds.Last - (int)ServiceCommandIds.FirstManual];
+        static RoutedCommand[] commands = new RoutedCommand[ServiceCommandIds.Last - ServiceCommandIds.FirstManual];
 
         internal static ICommand ResolveCommand(string str)
         {

@@ -28,7 +28,7 @@ namespace AutoUpdate.Promotions
         public PromotionsPresenter(PromotionNotificationFactory notificationFactory,
             PromotionsXmlSerializer promotionsSerializer)
         {
-            _notificationFactory = notificationFactory ?? throw new System.ArgumentNullException("notificationCreator");
+            _notificationFactory = notificationFactory ?? throw new System.ArgumentNullException(nameof(notificationFactory));
             _promotionsSerializer = promotionsSerializer ?? throw new System.ArgumentNullException(nameof(promotionsSerializer));
         }
 
