@@ -366,15 +366,15 @@ namespace AutoUpdate
         {
             if (Current.Dispatcher.CheckAccess())
             {
-                ShoutDownIfNeeded(e);
+                ShutDownIfNeeded(e);
                 return;
             }
 
             // This operation must be done on updater UI thread, avoid cross-threaded exceptions
-            Current.Dispatcher.BeginInvoke((Action)(() => ShoutDownIfNeeded(e)));
+            Current.Dispatcher.BeginInvoke((Action)(() => ShutDownIfNeeded(e)));
         }
 
-        private void ShoutDownIfNeeded(ApplicationModeChangedEventArgs e)
+        private void ShutDownIfNeeded(ApplicationModeChangedEventArgs e)
         {
             // Only a switch between one-off and regular mode triggers a restart, because the feed
             // URL built at startup depends on the one-off edition.

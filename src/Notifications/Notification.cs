@@ -24,7 +24,7 @@ namespace AutoUpdate.Notifications
             {
                 if (IsValidUrl(actionUrl))
                 {
-                    string resultUrl = await AddAcountTokenIfLogged(actionUrl, isUserLogged);
+                    string resultUrl = await AddAccountTokenIfLogged(actionUrl, isUserLogged);
                     TryOpenUri(resultUrl);
                 }
                 else
@@ -47,7 +47,7 @@ namespace AutoUpdate.Notifications
             }
         }
 
-        private static async Task<string> AddAcountTokenIfLogged(string actionUrl, bool isLogged)
+        private static async Task<string> AddAccountTokenIfLogged(string actionUrl, bool isLogged)
         {
             string resultUrl = actionUrl;
             if (isLogged)

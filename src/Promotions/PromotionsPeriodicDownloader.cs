@@ -141,7 +141,7 @@ namespace AutoUpdate.Promotions
                 // Only unpresented promotions need an image; presented ones will not be shown
                 // again.
                 await DownloadPromotionsImages(promotionsResult.DownloadedPromos.Where(promo => !promo.IsPresented).ToList());
-                RemoveObsoletePromoitonsImages(promotionsResult.ObsoletePromos);
+                RemoveObsoletePromotionsImages(promotionsResult.ObsoletePromos);
             }
 
             // The event fires even if some image downloads failed; those downloads are logged and
@@ -155,7 +155,7 @@ namespace AutoUpdate.Promotions
             }
         }
 
-        private void RemoveObsoletePromoitonsImages(IEnumerable<Promotion> promotions)
+        private void RemoveObsoletePromotionsImages(IEnumerable<Promotion> promotions)
         {
             foreach (var promo in promotions)
             {
